@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to InputBase.
+/// </summary>
+public class TuochControll : InputBase {
+}
