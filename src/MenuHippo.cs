@@ -76,7 +76,7 @@ public class MenuHippo : MonoBehaviour
  /// Screen edges in world units, using the last camera named "GUI Camera" and otherwise
  /// Camera.main.
  /// </summary>
- public static class PNGetScreen
+ public static class GetScreen
  {
    static string cameraName = "GUI Camera";
    public static Vector3 ScreenToWorldPoint(Vector3 point)
