@@ -356,6 +356,8 @@ public class GameScene
 			Can = Blank("can " + i, 40, 60), CanCrashed = Blank("can crashed " + i, 40, 50) }).ToArray();
 		player.BankaSmash = player.CanSprites[0].CanCrashed;
 
+		foreach (BonusRingScrpt.Type type in Enum.GetValues(typeof(BonusRingScrpt.Type)))
+			player.RingsPool.Add(RingPrefab(type));
 		player.BallPrefab = BallPrefab();
 		player.TargetPrefab = TargetPrefab();
 
@@ -423,6 +425,18 @@ public class GameScene
 		return ball;
 	}
 
+	static GameObject RingPrefab(BonusRingScrpt.Type type)
+	{
+		var ring = new GameObject(type + " Ring");
+		Draw(ring, 80, 80);
+		var area = ring.AddComponent<CircleCollider2D>();
+		area.radius = 0.4f;
+		area.isTrigger = true;
+		ring.AddComponent<BonusRingScrpt>().type = type;
+		Engine.Prefab(ring);
+		return ring;
+	}
+
 	static GameObject TargetPrefab()
 	{
 		var target = new GameObject("Target");
@@ -478,7 +492,7 @@ public class GameScene
 		}).ToArray();
 
 		var plans = new List<ParalaxPlan>();
-		float[] factors = { 0.25f, 0.6f };
+		float[] factors = { 0.3f, 0.8f };
 		for (int p = 0; p < factors.Length; p++)
 		{
 			var planObj = Obj("Background " + (p + 1), self, 0, 0);
@@ -486,16 +500,16 @@ public class GameScene
 			plan.secondPlanParalax = factors[p];
 			plan.y_max_shift = 0.5f;
 			plan.BackgroundGroup = planObj.transform;
-			plan.Sprites = Enumerable.Range(1, 3).Select(i => Blank("background " + (p + 1) + "." + i, 1920, 540)).ToArray();
-			plan.BacksT = new Transform[3];
-			plan.BacksSR = new SpriteRenderer[3];
-			for (int i = 0; i < 3; i++)
+			plan.Sprites = Enumerable.Range(1, 3).Select(i => Blank("background " + (p + 1) + "." + i, 600, 540)).ToArray();
+			plan.BacksT = new Transform[4];
+			plan.BacksSR = new SpriteRenderer[4];
+			for (int i = 0; i < 4; i++)
 			{
 				var tile = Obj("Tile " + (i + 1), planObj.transform);
 				plan.BacksT[i] = tile.transform;
-				plan.BacksSR[i] = Draw(tile, 1920, 540);
+				plan.BacksSR[i] = Draw(tile, 600, 540);
 			}
-			var positions = new[] { new Vector2(-6, -1), new Vector2(0, -1), new Vector2(6, -1) };
+			var positions = new[] { new Vector2(-2, -1), new Vector2(0, -1), new Vector2(2, -1) };
 			plan.BackgroundDecPos = plan.Sprites.Select(s => new ParalaxPlanDecorated.BackDecorPos(positions)).ToList();
 			plan.DecPrefabFixed = Enumerable.Range(0, plan.Sprites.Length).Select(s => new ParalaxPlanDecorated.BackDecorFixed(s,
 				Enumerable.Range(0, positions.Length).Select(pos => new ParalaxPlanDecorated.BackDecorFixedPos(pos, decorationPrefabs)).ToArray())).ToArray();
@@ -576,6 +590,8 @@ public class GameScene
 	public IEnumerable<string> Show()
 	{
 		yield return "Layout: " + Game.gSceneName;
+		if (Game.gSceneName == GameManager.Scenes.Playground && Player.CurrentTarget != null)
+			yield return "Target: " + Player.CurrentTarget.transform.position;
 		foreach (Text text in Engine.FindAll<Text>())
 			if (Visible(text)) yield return text.name + ": " + text.text.Replace("\n", " ");
 	}

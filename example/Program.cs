@@ -9,6 +9,9 @@ static class Program
 {
 	static void Main(string[] args)
 	{
+		int seed = Array.IndexOf(args, "--seed");
+		if (seed >= 0) UnityEngine.Random.InitState(int.Parse(args[seed + 1]));
+
 		GameScene scene = GameScene.Load(Path.Combine(AppContext.BaseDirectory, "playerprefs.txt"));
 
 		string line;

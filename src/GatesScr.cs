@@ -78,9 +78,8 @@ public class GatesScr : MonoBehaviour
 
 	public void ChangeSprite ()
 	{
-		// Random.Range on ints excludes the upper bound, so with the extra -1 the last CanSprites
-		// entry is never picked; one entry gives Range(0,0) which returns 0.
-		int rnd = Random.Range (0, PlayerController.Instance.CanSprites.Length - 1);
+		// Random.Range on ints excludes the upper bound, so every CanSprites entry can be picked.
+		int rnd = Random.Range (0, PlayerController.Instance.CanSprites.Length);
 		Banka.GetComponent<SpriteRenderer> ().sprite = PlayerController.Instance.CanSprites [rnd].Can;
 		PlayerController.Instance.BankaSmash = PlayerController.Instance.CanSprites [rnd].CanCrashed;
 	}

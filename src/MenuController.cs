@@ -17,7 +17,7 @@ public class MenuController : BaseController
     public SpriteRenderer BallRender;
     public Vector3 BallPosition;
     public MenuHippo HippoScr;
-    public bool PlayPressed = true;
+    public bool PlayPressed = false;
     // Use this for initialization
     void Awake () {
         Instance = this;
@@ -42,8 +42,7 @@ public class MenuController : BaseController
     #region Buttons
     public void ButtonPlay()
     {
-        // PlayPressed starts true and is cleared only in Release, so Play is ignored until Release
-        // has run.
+        // PlayPressed is set by the first press and cleared in Release, so Play runs once per visit.
         if (!PlayPressed)
         {
             Debug.Log("ButtonPlay");

@@ -8,6 +8,10 @@ using Xunit;
 /// <summary>Starts the example's scene from saved PlayerPrefs, as a new start of the game would.</summary>
 static class TestGame
 {
+	/// <summary>With this seed a touch of HitTouch seconds hits the first can and one of MissTouch misses it.</summary>
+	public const int Seed = 1;
+	public const float HitTouch = 0.55f, MissTouch = 1.0f;
+
 	public static string NewPrefs()
 	{
 		return Path.Combine(Path.GetTempPath(), "hippo-test-" + Path.GetRandomFileName());
@@ -26,5 +30,27 @@ static class TestGame
 		Engine.Run(2.2f);
 		Assert.Equal(GameManager.Scenes.Menu, scene.Game.gSceneName);
 		return scene;
+	}
+
+	/// <summary>Boots to the menu, presses Play and waits for the play screen, with the random seed set first.</summary>
+	public static GameScene ToPlayground(string prefsPath = null)
+	{
+		Random.InitState(Seed);
+		GameScene scene = Start(prefsPath);
+		Engine.Run(3);
+		Assert.True(scene.Click("play"));
+		Engine.Run(2);
+		Assert.Equal(GameManager.Scenes.Playground, scene.Game.gSceneName);
+		return scene;
+	}
+
+	/// <summary>Runs frames until the condition holds, failing after the given seconds.</summary>
+	public static void RunUntil(System.Func<bool> condition, float seconds = 5)
+	{
+		for (int frame = 0; !condition(); frame++)
+		{
+			Assert.True(frame * Engine.FrameTime < seconds, "timed out");
+			Engine.Frame(Engine.FrameTime);
+		}
 	}
 }

@@ -27,9 +27,11 @@ namespace UnityEngine
 		/// <summary>Frame time used by Run.</summary>
 		public static float FrameTime = 1f / 60f;
 
-		/// <summary>Clears every object and static of the engine; messages are held until LoadScene.</summary>
+		/// <summary>Unloads the scene (OnDisable and OnDestroy, as Unity does) and clears every static of the engine; messages are held until LoadScene.</summary>
 		public static void Reset()
 		{
+			foreach (GameObject go in objects.ToArray())
+				if (!go.destroyed && go.transform.parentField == null) DestroyTree(go);
 			objects.Clear();
 			pendingDestroy.Clear();
 			routines.Clear();
