@@ -12,8 +12,8 @@ using Object = UnityEngine.Object;
 
 public class GameScene
 {
-	/// <summary>The scene's buttons: the object that must be on screen and what a press does.</summary>
-	public readonly Dictionary<string, (GameObject button, Action press)> Buttons = new Dictionary<string, (GameObject, Action)>();
+	/// <summary>The scene's buttons by name: the object that must be on screen and what a press does.</summary>
+	public readonly List<(string name, GameObject button, Action press)> Buttons = new List<(string, GameObject, Action)>();
 
 	public GameManager Game;
 	public MenuController Menu;
@@ -111,7 +111,7 @@ public class GameScene
 
 	void Button(string name, Transform parent, Action press)
 	{
-		Buttons[name] = (Obj(name + " Button", parent, 0, 0, typeof(RectTransform)), press);
+		Buttons.Add((name, Obj(name + " Button", parent, 0, 0, typeof(RectTransform)), press));
 	}
 
 	static T Layout<T>(string name, Transform parent) where T : BaseController
@@ -203,7 +203,7 @@ public class GameScene
 		var canvasBlocker = blocker.AddComponent<CanvasBlocker>();
 		blocker.AddComponent<TouchBlocker>();
 		Settings.blocker = blocker;
-		Buttons["blocker"] = (blocker, () => canvasBlocker.Action(new UnityEngine.EventSystems.BaseEventData()));
+		Buttons.Add(("blocker", blocker, () => canvasBlocker.Action(new UnityEngine.EventSystems.BaseEventData())));
 
 		var panel = Obj("Settings Panel", canvas, 0, 0, typeof(RectTransform));
 		Settings.pannel = (RectTransform)panel.transform;
@@ -219,7 +219,7 @@ public class GameScene
 		var audioToggle = go.AddComponent<AudioToggle>();
 		audioToggle.ToggleType = type;
 		toggle.onValueChanged.AddListener(audioToggle.Action);
-		Buttons[name.ToLowerInvariant()] = (go, () => toggle.isOn = !toggle.isOn);
+		Buttons.Add((name.ToLowerInvariant(), go, () => toggle.isOn = !toggle.isOn));
 		return toggle;
 	}
 
@@ -228,7 +228,7 @@ public class GameScene
 		var menu = Layout<MenuController>("Menu", root);
 		Transform self = menu.self.transform;
 
-		menu.MenuSource = menu.gameObject.AddComponent<AudioSource>();
+		menu.MenuSource = menu.self.AddComponent<AudioSource>();
 		menu.Zastavka = Clip("intro", 4);
 		menu.MainTheme = Clip("main theme", 30);
 
@@ -245,12 +245,7 @@ public class GameScene
 		menu.HippoScr = menu.Hippo.AddComponent<MenuHippo>();
 		menu.HippoScr.KickSound = Clip("kick", 0.3f);
 
-		for (int i = 0; i < 3; i++)
-		{
-			var cloud = Obj("Menu Cloud " + (i + 1), self, -5 + i * 5, 2.5f + i * 0.5f);
-			Draw(cloud, 300, 150);
-			cloud.AddComponent<CloudLevitateScr>();
-		}
+		LevitatingClouds(self);
 
 		Transform canvas = Canvas(self);
 		Button("play", canvas, menu.ButtonPlay);
@@ -259,7 +254,7 @@ public class GameScene
 
 		PurchaseButton = Obj("Remove Ads", canvas, 0, -300, typeof(RectTransform));
 		var purchase = PurchaseButton.AddComponent<PurchaseButton>();
-		Buttons["remove-ads"] = (PurchaseButton, purchase.Action);
+		Buttons.Add(("remove-ads", PurchaseButton, purchase.Action));
 		return menu;
 	}
 
@@ -268,8 +263,8 @@ public class GameScene
 		var playground = Layout<PlaygroundController>("Playground", root);
 		Transform self = playground.self.transform;
 
-		playground.PlaygroundSoundsSource = playground.gameObject.AddComponent<AudioSource>();
-		playground.PlaygroundMusicSource = playground.gameObject.AddComponent<AudioSource>();
+		playground.PlaygroundSoundsSource = playground.self.AddComponent<AudioSource>();
+		playground.PlaygroundMusicSource = playground.self.AddComponent<AudioSource>();
 		playground.MusicFon = Clip("playground music", 30);
 		playground.CoinShower = Clip("coin shower", 1);
 		playground.WinSound = Clips("win", 2, 3);
@@ -279,6 +274,7 @@ public class GameScene
 		playground.GolgBallColor = new Color(1, 0.85f, 0);
 
 		Player = BuildPlayer(playground, self);
+		LevitatingClouds(self);
 		BuildCamera(self, clouds);
 
 		Transform canvas = Canvas(self);
@@ -329,6 +325,8 @@ public class GameScene
 		Label("Win Title", winCanvas, 0, 150, "Well done!");
 		playground.WinScoreTxt = Label("Win Score", winCanvas, 0, 50);
 		Button("continue", winCanvas, playground.HideWinScreen);
+		Button("restart", winCanvas, () => GameManager.Instance.LayoutTransition(GameManager.Scenes.Playground));
+		Button("menu", winCanvas, () => GameManager.Instance.LayoutTransition(GameManager.Scenes.Menu));
 		return playground;
 	}
 
@@ -392,6 +390,16 @@ public class GameScene
 
 		PlayArea = Obj("Play Area", self).AddComponent<TuochControll>();
 		return player;
+	}
+
+	static void LevitatingClouds(Transform parent)
+	{
+		for (int i = 0; i < 3; i++)
+		{
+			var cloud = Obj("Levitating Cloud " + (i + 1), parent, -5 + i * 5, 2.5f + i * 0.5f);
+			Draw(cloud, 300, 150);
+			cloud.AddComponent<CloudLevitateScr>();
+		}
 	}
 
 	/// <summary>The ground's top is one unit above the bottom of the screen.</summary>
@@ -525,7 +533,7 @@ public class GameScene
 	{
 		var board = Layout<LeaderboardController>("Leaderboard", root);
 		Transform self = board.self.transform;
-		board.source = board.gameObject.AddComponent<AudioSource>();
+		board.source = board.self.AddComponent<AudioSource>();
 		board.music = Clip("leaderboard music", 30);
 		board.moving_up_sound = Clip("moving up", 0.5f);
 
@@ -552,9 +560,9 @@ public class GameScene
 		board.leaderboard_bookmark = Obj("Leaderboard Bookmark", canvas, -300, 400, typeof(RectTransform));
 		board.player_score_bookmark = Obj("Player Score Bookmark", canvas, 300, 400, typeof(RectTransform));
 		board.post_score_bookmark = Obj("Post Score Bookmark", canvas, 0, -300, typeof(RectTransform));
-		Buttons["to-leaderboard"] = (board.leaderboard_bookmark, () => board.MovingWindowGroup(board.SwitchToLeaderboard));
-		Buttons["to-score"] = (board.player_score_bookmark, () => board.MovingWindowGroup(board.SwitchToPlayerScore));
-		Buttons["post"] = (board.post_score_bookmark, board.PostScore);
+		Buttons.Add(("to-leaderboard", board.leaderboard_bookmark, () => board.MovingWindowGroup(board.SwitchToLeaderboard)));
+		Buttons.Add(("to-score", board.player_score_bookmark, () => board.MovingWindowGroup(board.SwitchToPlayerScore)));
+		Buttons.Add(("post", board.post_score_bookmark, board.PostScore));
 		Button("menu", canvas, () => GameManager.Instance.LayoutTransition(GameManager.Scenes.Menu));
 
 		board.user_score_prefab = RowPrefab();
@@ -576,14 +584,19 @@ public class GameScene
 		return row;
 	}
 
-	/// <summary>A Text shows when its object is active, opaque enough, not scaled away and on screen.</summary>
+	/// <summary>A Text shows when it is opaque enough and its object is shown.</summary>
 	public static bool Visible(Text text)
 	{
-		if (!text.gameObject.activeInHierarchy || text.color.a < 0.01f) return false;
-		Vector3 scale = text.transform.lossyScale;
-		if (Math.Abs(scale.x) < 1e-4f || Math.Abs(scale.y) < 1e-4f) return false;
-		Vector3 p = text.transform.position;
-		return p.x >= GetScreen.left && p.x <= GetScreen.right && p.y >= GetScreen.bottom && p.y <= GetScreen.top;
+		return text.color.a >= 0.01f && Shown(text.gameObject);
+	}
+
+	/// <summary>Active, not scaled away and on screen.</summary>
+	static bool Shown(GameObject go)
+	{
+		Vector3 scale = go.transform.lossyScale;
+		Vector3 p = go.transform.position;
+		return go.activeInHierarchy && Math.Abs(scale.x) >= 1e-4f && Math.Abs(scale.y) >= 1e-4f
+			&& p.x >= GetScreen.left && p.x <= GetScreen.right && p.y >= GetScreen.bottom && p.y <= GetScreen.top;
 	}
 
 	/// <summary>The current layout, then every visible Text as name: text.</summary>
@@ -596,12 +609,16 @@ public class GameScene
 			if (Visible(text)) yield return text.name + ": " + text.text.Replace("\n", " ");
 	}
 
-	/// <summary>Presses a button if it is on screen; false when it is not.</summary>
+	/// <summary>Presses a button if it is shown; false when it is not.</summary>
 	public bool Click(string name)
 	{
-		if (!Buttons.TryGetValue(name, out var button) || !button.button.activeInHierarchy) return false;
-		button.press();
-		return true;
+		foreach (var button in Buttons)
+		{
+			if (button.name != name || !Shown(button.button)) continue;
+			button.press();
+			return true;
+		}
+		return false;
 	}
 
 	/// <summary>Presses the play area, holds it for the given seconds, releases it.</summary>

@@ -149,7 +149,7 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Plays in real time (not scaled) until its clip's length has run out, unless it loops.</summary>
+	/// <summary>Plays in real time (not scaled) until its clip's length has run out, unless it loops; stops when disabled.</summary>
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
@@ -170,12 +170,16 @@ namespace UnityEngine
 
 		public bool isPlaying { get { return playing && !paused; } }
 
+		/// <summary>A disabled or inactive source does not play; a paused one resumes.</summary>
 		public void Play()
 		{
+			if (!isActiveAndEnabled) return;
 			if (!paused) time = 0;
 			playing = clip != null;
 			paused = false;
 		}
+
+		void OnDisable() { Stop(); }
 
 		public void Pause() { if (playing) paused = true; }
 
