@@ -599,7 +599,7 @@ public class GameScene
 			&& p.x >= GetScreen.left && p.x <= GetScreen.right && p.y >= GetScreen.bottom && p.y <= GetScreen.top;
 	}
 
-	/// <summary>The current layout, then every visible Text as name: text.</summary>
+	/// <summary>The current layout, the current target's place, then every visible Text and input field as name: text.</summary>
 	public IEnumerable<string> Show()
 	{
 		yield return "Layout: " + Game.gSceneName;
@@ -607,6 +607,8 @@ public class GameScene
 			yield return "Target: " + Player.CurrentTarget.transform.position;
 		foreach (Text text in Engine.FindAll<Text>())
 			if (Visible(text)) yield return text.name + ": " + text.text.Replace("\n", " ");
+		foreach (InputField field in Engine.FindAll<InputField>())
+			if (Shown(field.gameObject)) yield return field.name + ": " + field.text;
 	}
 
 	/// <summary>Presses a button if it is shown; false when it is not.</summary>

@@ -9,8 +9,12 @@ static class Program
 {
 	static void Main(string[] args)
 	{
-		int seed = Array.IndexOf(args, "--seed");
-		if (seed >= 0) UnityEngine.Random.InitState(int.Parse(args[seed + 1]));
+		string seed = Option(args, "--seed");
+		if (seed != null) UnityEngine.Random.InitState(int.Parse(seed));
+		string[] location = Option(args, "--location")?.Split(',');
+		string weather = Option(args, "--weather");
+		var server = new ServerStandIn(location?[0], location?[1], weather == null ? 800 : int.Parse(weather));
+		server.Start();
 
 		GameScene scene = GameScene.Load(Path.Combine(AppContext.BaseDirectory, "playerprefs.txt"));
 
@@ -46,6 +50,13 @@ static class Program
 
 		Show(scene);
 		PlayerPrefs.Save();
+		server.Stop();
+	}
+
+	static string Option(string[] args, string name)
+	{
+		int at = Array.IndexOf(args, name);
+		return at >= 0 && at + 1 < args.Length ? args[at + 1] : null;
 	}
 
 	static void Show(GameScene scene)

@@ -61,18 +61,17 @@ public class LocationManager : MonoBehaviour {
 
 		yield return www;
 
-		// Any response with no transport error counts as success, even a JSON reply whose status
-		// is "fail". Weather is updated with the location left as it was in that case.
-		if (string.IsNullOrEmpty (www.error)) {
+		// Only a reply whose status is "success" counts; a transport error or a "fail" status
+		// leaves the location and the weather as they were, and Update retries.
+		if (string.IsNullOrEmpty (www.error) && RecoverLocation (www.text)) {
 			Actual_data = true;
-			RecoverLocation (www.text);
 
 			//upadte weather
 			WeatherController.Instance.UpdateWeather ();
 		}
     }
 
-	private void RecoverLocation(string www){
+	private bool RecoverLocation(string www){
 
 		var dict = SimpleJSON.JSON.Parse(www);
 
@@ -81,8 +80,10 @@ public class LocationManager : MonoBehaviour {
 			
 			IP_Location.lat = dict ["lat"].Value;
 			IP_Location.lon = dict ["lon"].Value;
+			return true;
 
 		} else if (dict ["status"].Value.Equals ("fail")) {
 		}
+		return false;
 	}
 }

@@ -17,9 +17,16 @@ static class TestGame
 		return Path.Combine(Path.GetTempPath(), "hippo-test-" + Path.GetRandomFileName());
 	}
 
-	public static GameScene Start(string prefsPath = null)
+	/// <summary>The server stand-in of the current start.</summary>
+	public static ServerStandIn Server;
+
+	/// <summary>Starts the given server stand-in, or one without a location, and loads the scene.</summary>
+	public static GameScene Start(string prefsPath = null, ServerStandIn server = null)
 	{
 		Debug.Enabled = false;
+		Server?.Stop();
+		Server = server ?? new ServerStandIn();
+		Server.Start();
 		return GameScene.Load(prefsPath ?? NewPrefs());
 	}
 
