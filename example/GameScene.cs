@@ -599,10 +599,11 @@ public class GameScene
 			&& p.x >= GetScreen.left && p.x <= GetScreen.right && p.y >= GetScreen.bottom && p.y <= GetScreen.top;
 	}
 
-	/// <summary>The current layout, the current target's place, then every visible Text and input field as name: text.</summary>
+	/// <summary>The current layout, the weather, the current target's place, then every visible Text and input field as name: text.</summary>
 	public IEnumerable<string> Show()
 	{
 		yield return "Layout: " + Game.gSceneName;
+		yield return "Weather: " + Weather.Conditions + ", " + Weather.Period + ", sun light " + Weather.GeneralLight.intensity.ToString("0.00");
 		if (Game.gSceneName == GameManager.Scenes.Playground && Player.CurrentTarget != null)
 			yield return "Target: " + Player.CurrentTarget.transform.position;
 		foreach (Text text in Engine.FindAll<Text>())

@@ -20,10 +20,20 @@ static class TestGame
 	/// <summary>The server stand-in of the current start.</summary>
 	public static ServerStandIn Server;
 
-	/// <summary>Starts the given server stand-in, or one without a location, and loads the scene.</summary>
-	public static GameScene Start(string prefsPath = null, ServerStandIn server = null)
+	/// <summary>Moves the process's local time zone so that the local hour is the given one.</summary>
+	public static void AtLocalHour(int hour)
+	{
+		int offset = (hour - System.DateTime.UtcNow.Hour + 36) % 24 - 12;
+		System.Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (offset > 0 ? "-" : "+") + System.Math.Abs(offset));
+		System.TimeZoneInfo.ClearCachedData();
+		Assert.Equal(hour, System.DateTime.Now.Hour);
+	}
+
+	/// <summary>Starts the given server stand-in, or one without a location, and loads the scene at the given local hour.</summary>
+	public static GameScene Start(string prefsPath = null, ServerStandIn server = null, int localHour = 13)
 	{
 		Debug.Enabled = false;
+		AtLocalHour(localHour);
 		Server?.Stop();
 		Server = server ?? new ServerStandIn();
 		Server.Start();
@@ -40,10 +50,10 @@ static class TestGame
 	}
 
 	/// <summary>Boots to the menu, presses Play and waits for the play screen, with the random seed set first.</summary>
-	public static GameScene ToPlayground(string prefsPath = null)
+	public static GameScene ToPlayground(string prefsPath = null, int localHour = 13)
 	{
 		Random.InitState(Seed);
-		GameScene scene = Start(prefsPath);
+		GameScene scene = Start(prefsPath, null, localHour);
 		Engine.Run(3);
 		Assert.True(scene.Click("play"));
 		Engine.Run(2);
