@@ -72,14 +72,10 @@ namespace UnityEngine
 			if (go.transform.parent != null) go.transform.SetParent(null, false);
 		}
 
-		public static IEnumerable<GameObject> SceneObjects
-		{
-			get { return objects.Where(o => !o.destroyed && !o.isPrefab); }
-		}
-
+		/// <summary>The components of this type on the scene's live objects.</summary>
 		public static IEnumerable<T> FindAll<T>() where T : class
 		{
-			foreach (GameObject go in SceneObjects.ToArray())
+			foreach (GameObject go in objects.Where(o => !o.destroyed && !o.isPrefab).ToArray())
 				foreach (Component c in go.components)
 					if (c is T t && !c.destroyed) yield return t;
 		}
@@ -265,11 +261,6 @@ namespace UnityEngine
 			return r.handle;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner)
-		{
-			routines.RemoveAll(r => r.owner == (object)owner);
-		}
-
 		static void Step(Routine r)
 		{
 			r.lastFrame = Time.frameCount;
@@ -354,14 +345,13 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
 
 		internal static void ResetClock()
 		{
-			deltaTime = unscaledDeltaTime = time = unscaledTime = 0;
+			deltaTime = unscaledDeltaTime = time = 0;
 			frameCount = 0;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
@@ -371,7 +361,6 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledDeltaTime = dt;
-			unscaledTime += dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
 		}
@@ -458,7 +447,6 @@ namespace UnityEngine
 			mousePosition = position;
 		}
 
-		public static bool GetMouseButton(int button) { return button == 0 && held; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && held && !wasHeld; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && !held && wasHeld; }
 

@@ -296,11 +296,6 @@ namespace UnityEngine
 			return Engine.StartCoroutine(this, routine);
 		}
 
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this);
-		}
-
 		public static void print(object message)
 		{
 			Debug.Log(message);
@@ -318,7 +313,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return localPositionField; } set { localPositionField = value; } }
 		public Quaternion localRotation { get { return localRotationField; } set { localRotationField = value; } }
 		public Vector3 localScale { get { return localScaleField; } set { localScaleField = value; } }
-		public Vector3 localEulerAngles { get { return localRotationField.eulerAngles; } set { localRotationField = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{

@@ -68,8 +68,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone { get { return task.IsCompleted; } }
-
 		/// <summary>Waits for the answer, so a coroutine resumes on the frame after the request whatever the frame rate.</summary>
 		public override bool keepWaiting { get { return !task.Wait(TimeSpan.FromSeconds(15)); } }
 	}
