@@ -6,13 +6,7 @@ public class BootTests
 	[Fact]
 	public void SplashLeadsToTheMenuWithSavedScoreAndIntroMusic()
 	{
-		string prefs = TestGame.NewPrefs();
-		PlayerPrefs.FilePath = prefs;
-		PlayerPrefs.SetInt("BestScore", 7);
-		PlayerPrefs.SetString("Player", "Ann");
-		PlayerPrefs.Save();
-
-		GameScene scene = TestGame.Start(prefs);
+		GameScene scene = TestGame.Start(TestGame.SavedPrefs(7, "Ann"));
 		Engine.Frame(Engine.FrameTime);
 		Assert.Equal(GameManager.Scenes.Splash, scene.Game.gSceneName);
 		Assert.True(scene.Game.Layouts[0].self.activeSelf);

@@ -17,12 +17,7 @@ public class LeaderboardTests
 
 	static GameScene ToLeaderboard(int best, string player = "Ann")
 	{
-		string prefs = TestGame.NewPrefs();
-		PlayerPrefs.FilePath = prefs;
-		PlayerPrefs.SetInt("BestScore", best);
-		PlayerPrefs.SetString("Player", player);
-		PlayerPrefs.Save();
-		GameScene scene = TestGame.ToMenu(prefs);
+		GameScene scene = TestGame.ToMenu(TestGame.SavedPrefs(best, player));
 		string[] others = { "Pia", "Max", "Liv", "Tom", "Eva", "Kai", "Ida", "Leo" };
 		for (int i = 0; i < others.Length; i++)
 			Post(others[i], 100 - i * 10 - (i > 5 ? 30 : 0));

@@ -11,11 +11,7 @@ public class PlayTests
 	[Fact]
 	public void PlayMakesTheHippoKickTheBallIntoThePlayScreen()
 	{
-		string prefs = TestGame.NewPrefs();
-		PlayerPrefs.FilePath = prefs;
-		PlayerPrefs.SetInt("BestScore", 4);
-		PlayerPrefs.Save();
-		GameScene scene = TestGame.ToMenu(prefs);
+		GameScene scene = TestGame.ToMenu(TestGame.SavedPrefs(4));
 
 		Assert.True(scene.Click("play"));
 		Assert.Equal("RunKick", scene.Menu.Hippo.GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
@@ -212,11 +208,7 @@ public class PlayTests
 	public void ALongCleanStreakCanGrantAFireBall()
 	{
 		// A saved best score keeps the record message, which would drop the fire ball's message, off.
-		string prefs = TestGame.NewPrefs();
-		PlayerPrefs.FilePath = prefs;
-		PlayerPrefs.SetInt("BestScore", 100);
-		PlayerPrefs.Save();
-		GameScene scene = TestGame.ToPlayground(prefs);
+		GameScene scene = TestGame.ToPlayground(TestGame.SavedPrefs(100));
 		PlayerController player = scene.Player;
 		player.ClearHit = 29;
 		// The flight does not depend on the random state from here on; this seed's 30% roll grants the fire ball.

@@ -17,6 +17,18 @@ static class TestGame
 		return Path.Combine(Path.GetTempPath(), "hippo-test-" + Path.GetRandomFileName());
 	}
 
+	/// <summary>New PlayerPrefs saved with a best score and, when given, a player name.</summary>
+	public static string SavedPrefs(int best, string player = null)
+	{
+		string prefs = NewPrefs();
+		PlayerPrefs.FilePath = prefs;
+		PlayerPrefs.SetInt("BestScore", best);
+		if (player != null)
+			PlayerPrefs.SetString("Player", player);
+		PlayerPrefs.Save();
+		return prefs;
+	}
+
 	/// <summary>The server stand-in of the current start.</summary>
 	public static ServerStandIn Server;
 
