@@ -24,9 +24,9 @@ public class GameScene
 	public SettingsPanel Settings;
 	public Toggle MusicToggle, SoundsToggle;
 	public GameObject PurchaseButton;
-	public TuochControll PlayArea;
 
-	Transform root;
+	/// <summary>A screen point on the play area.</summary>
+	public static Vector3 PlayArea { get { return new Vector3(Screen.width * 0.6f, Screen.height * 0.5f, 0); } }
 
 	/// <summary>Clears the engine, reads the saved PlayerPrefs, builds the scene with messages held, then lets it load.</summary>
 	public static GameScene Load(string prefsPath)
@@ -124,21 +124,20 @@ public class GameScene
 
 	void Build()
 	{
-		root = null;
-		Game = Obj("GameManager", root).AddComponent<GameManager>();
-		Obj("InputManager", root).AddComponent<InputManager>();
+		Game = Obj("GameManager", null).AddComponent<GameManager>();
+		Obj("InputManager", null).AddComponent<InputManager>();
 
-		var guiCamera = Obj("GUI Camera", root).AddComponent<Camera>();
+		var guiCamera = Obj("GUI Camera", null).AddComponent<Camera>();
 		guiCamera.transform.position = new Vector3(0, 0, -10);
 		guiCamera.orthographicSize = 5;
 
-		Obj("LocationManager", root).AddComponent<LocationManager>();
-		Obj("Billing", root).AddComponent<BillingManager>();
+		Obj("LocationManager", null).AddComponent<LocationManager>();
+		Obj("Billing", null).AddComponent<BillingManager>();
 
 		var weather = BuildWeather(guiCamera);
 		BuildSettings();
 
-		var splash = Layout<SplashController>("Splash", root);
+		var splash = Layout<SplashController>("Splash", null);
 		Draw(Obj("Logo", splash.self.transform), 400, 400);
 
 		Menu = BuildMenu();
@@ -150,7 +149,7 @@ public class GameScene
 
 	CloudsControler BuildWeather(Camera guiCamera)
 	{
-		Weather = Obj("Weather", root).AddComponent<WeatherController>();
+		Weather = Obj("Weather", null).AddComponent<WeatherController>();
 		Transform w = Weather.transform;
 		Weather.GeneralLight = Obj("Sun Light", w).AddComponent<Light>();
 		Weather.ForegroundLight = Obj("Foreground Light", w).AddComponent<Light>();
@@ -195,7 +194,7 @@ public class GameScene
 
 	void BuildSettings()
 	{
-		var settingsObj = Obj("Settings", root);
+		var settingsObj = Obj("Settings", null);
 		Transform canvas = Canvas(settingsObj.transform);
 		Settings = settingsObj.AddComponent<SettingsPanel>();
 
@@ -225,7 +224,7 @@ public class GameScene
 
 	MenuController BuildMenu()
 	{
-		var menu = Layout<MenuController>("Menu", root);
+		var menu = Layout<MenuController>("Menu", null);
 		Transform self = menu.self.transform;
 
 		menu.MenuSource = menu.self.AddComponent<AudioSource>();
@@ -260,7 +259,7 @@ public class GameScene
 
 	PlaygroundController BuildPlayground(CloudsControler clouds)
 	{
-		var playground = Layout<PlaygroundController>("Playground", root);
+		var playground = Layout<PlaygroundController>("Playground", null);
 		Transform self = playground.self.transform;
 
 		playground.PlaygroundSoundsSource = playground.self.AddComponent<AudioSource>();
@@ -388,7 +387,7 @@ public class GameScene
 		player.BuddySkeleton = buddy.AddComponent<BuddyAnim>();
 		player.BuddySkeleton.KickSound = Clip("kick", 0.3f);
 
-		PlayArea = Obj("Play Area", self).AddComponent<TuochControll>();
+		Obj("Play Area", self).AddComponent<TuochControll>();
 		return player;
 	}
 
@@ -531,7 +530,7 @@ public class GameScene
 
 	LeaderboardController BuildLeaderboard()
 	{
-		var board = Layout<LeaderboardController>("Leaderboard", root);
+		var board = Layout<LeaderboardController>("Leaderboard", null);
 		Transform self = board.self.transform;
 		board.source = board.self.AddComponent<AudioSource>();
 		board.music = Clip("leaderboard music", 30);
@@ -627,10 +626,9 @@ public class GameScene
 	/// <summary>Presses the play area, holds it for the given seconds, releases it.</summary>
 	public void Touch(float seconds)
 	{
-		var point = new Vector3(Screen.width * 0.6f, Screen.height * 0.5f, 0);
-		Input.SetMouse(true, point);
+		Input.SetMouse(true, PlayArea);
 		Engine.Run(seconds);
-		Input.SetMouse(false, point);
+		Input.SetMouse(false, PlayArea);
 		Engine.Frame(Engine.FrameTime);
 	}
 

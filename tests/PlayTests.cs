@@ -6,8 +6,6 @@ using Object = UnityEngine.Object;
 
 public class PlayTests
 {
-	static Vector3 PlayArea { get { return new Vector3(Screen.width * 0.6f, Screen.height * 0.5f, 0); } }
-
 	[Fact]
 	public void PlayMakesTheHippoKickTheBallIntoThePlayScreen()
 	{
@@ -35,7 +33,7 @@ public class PlayTests
 		GameScene scene = TestGame.ToPlayground();
 		PlayerController player = scene.Player;
 
-		Input.SetMouse(true, PlayArea);
+		Input.SetMouse(true, GameScene.PlayArea);
 		Engine.Run(1);
 		Assert.InRange(player.AngleArrow, 55, 65);
 		Assert.Equal(player.AngleArrow / 90, player.AngleImg.fillAmount, 3);
@@ -51,7 +49,7 @@ public class PlayTests
 		Assert.InRange(highest, 89, 92);
 		Assert.InRange(player.AngleArrow, 55, 65);
 
-		Input.SetMouse(false, PlayArea);
+		Input.SetMouse(false, GameScene.PlayArea);
 		var buddy = player.BuddySkeleton.GetComponent<SkeletonAnimation>();
 		TestGame.RunUntil(() => buddy.state.GetCurrent(0).Animation.Name == "RunKick", 0.1f);
 		float angle = player.AngleArrow;
@@ -130,12 +128,8 @@ public class PlayTests
 	[Fact]
 	public void MissingTheLastBallSlidesInTheWinScreen()
 	{
-		GameScene scene = TestGame.ToPlayground();
+		GameScene scene = TestGame.ToWinScreen();
 		PlaygroundController playground = scene.Playground;
-		playground.BallsInt = 1;
-
-		scene.Touch(TestGame.MissTouch);
-		Engine.Run(4);
 
 		Assert.Equal(0, playground.BallsInt);
 		Assert.True(playground.FadeWinScreen.gameObject.activeSelf);

@@ -4,18 +4,6 @@ using Xunit;
 
 public class ScreenTests
 {
-	static Vector3 PlayArea { get { return new Vector3(Screen.width * 0.6f, Screen.height * 0.5f, 0); } }
-
-	static GameScene ToWinScreen(string prefs = null)
-	{
-		GameScene scene = TestGame.ToPlayground(prefs);
-		scene.Playground.BallsInt = 1;
-		scene.Touch(TestGame.MissTouch);
-		Engine.Run(4);
-		Assert.Equal(0, scene.Playground.WinScreen.transform.localPosition.y, 2);
-		return scene;
-	}
-
 	[Fact]
 	public void PauseStopsTheGameUntilTheResumeSlideHasEnded()
 	{
@@ -24,7 +12,7 @@ public class ScreenTests
 		PlayerController player = scene.Player;
 		var buddy = player.BuddySkeleton.GetComponent<SkeletonAnimation>();
 		Transform cloud = playground.self.transform.Find("Levitating Cloud 1");
-		Input.SetMouse(true, PlayArea);
+		Input.SetMouse(true, GameScene.PlayArea);
 		Engine.Run(0.5f);
 		Assert.True(player.AngleGianing);
 
@@ -59,7 +47,7 @@ public class ScreenTests
 	[Fact]
 	public void ContinueHidesTheWinScreenAndBringsBackTheMusic()
 	{
-		GameScene scene = ToWinScreen();
+		GameScene scene = TestGame.ToWinScreen();
 		PlaygroundController playground = scene.Playground;
 
 		Assert.True(scene.Click("continue"));
@@ -74,7 +62,7 @@ public class ScreenTests
 	[Fact]
 	public void RestartStartsAFreshLevel()
 	{
-		GameScene scene = ToWinScreen();
+		GameScene scene = TestGame.ToWinScreen();
 		GameObject oldTarget = scene.Player.CurrentTarget;
 
 		Assert.True(scene.Click("restart"));
@@ -95,7 +83,7 @@ public class ScreenTests
 	[Fact]
 	public void MenuFromTheWinScreenWherePlayWorksAgain()
 	{
-		GameScene scene = ToWinScreen();
+		GameScene scene = TestGame.ToWinScreen();
 
 		Assert.True(scene.Click("menu"));
 		Engine.Run(0.5f);

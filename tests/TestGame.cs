@@ -73,6 +73,17 @@ static class TestGame
 		return scene;
 	}
 
+	/// <summary>Plays to the play screen and misses with the last ball.</summary>
+	public static GameScene ToWinScreen()
+	{
+		GameScene scene = ToPlayground();
+		scene.Playground.BallsInt = 1;
+		scene.Touch(MissTouch);
+		Engine.Run(4);
+		Assert.Equal(0, scene.Playground.WinScreen.transform.localPosition.y, 2);
+		return scene;
+	}
+
 	/// <summary>Runs frames until the condition holds, failing after the given seconds.</summary>
 	public static void RunUntil(System.Func<bool> condition, float seconds = 5)
 	{
