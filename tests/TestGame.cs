@@ -73,13 +73,16 @@ static class TestGame
 		return scene;
 	}
 
-	/// <summary>Plays to the play screen and misses with the last ball.</summary>
+	/// <summary>Plays to the play screen and misses with every ball of the level.</summary>
 	public static GameScene ToWinScreen()
 	{
 		GameScene scene = ToPlayground();
-		scene.Playground.BallsInt = 1;
-		scene.Touch(MissTouch);
-		Engine.Run(4);
+		for (int balls = scene.Playground.BallsInt; balls > 0; balls--)
+		{
+			scene.Touch(MissTouch);
+			Engine.Run(balls > 1 ? 6 : 4);
+		}
+		Assert.Equal(0, scene.Playground.ScoreInt);
 		Assert.Equal(0, scene.Playground.WinScreen.transform.localPosition.y, 2);
 		return scene;
 	}
