@@ -50,7 +50,12 @@ public class WeatherController : MonoBehaviour
 			Conditions = WeatherConditions.Clear;
 
 		Apply();
+		// CloudsControler.Init keeps the weather's light as the base of the shadow dips but resets the
+		// clouds to white, scale one, shadows on; SetCloudsParams ignores a call with the colour the
+		// clouds have, so a cleared colour goes first and the weather's clouds after it.
 		Clouds.Init();
+		Clouds.SetCloudsParams(new Color(0, 0, 0, 0), Vector2.one, false);
+		Clouds.SetCloudsParams(WeatherConditionsData.GetCloudsColor(), WeatherConditionsData.GetCloudsScale(), WeatherConditionsData.GetCloudsShadow());
 	}
 
 	public void UpdateWeather()

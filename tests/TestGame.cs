@@ -62,10 +62,10 @@ static class TestGame
 	}
 
 	/// <summary>Boots to the menu, presses Play and waits for the play screen, with the random seed set first.</summary>
-	public static GameScene ToPlayground(string prefsPath = null, int localHour = 13)
+	public static GameScene ToPlayground(string prefsPath = null, int localHour = 13, ServerStandIn server = null)
 	{
 		Random.InitState(Seed);
-		GameScene scene = Start(prefsPath, null, localHour);
+		GameScene scene = Start(prefsPath, server, localHour);
 		Engine.Run(3);
 		Assert.True(scene.Click("play"));
 		Engine.Run(2);

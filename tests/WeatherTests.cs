@@ -21,7 +21,7 @@ public class WeatherTests
 	[Fact]
 	public void ThunderstormAtTheLocationDarkensEverythingAndStartsRainAndThunder()
 	{
-		GameScene scene = StartWithWeather(211);
+		GameScene scene = TestGame.ToPlayground(null, 13, new ServerStandIn("51.5", "-0.12", 211));
 		WeatherController weather = scene.Weather;
 		var day = WeatherConditionsData.LightAndColValues["Day"];
 
@@ -39,6 +39,15 @@ public class WeatherTests
 		Assert.True(weather.Thunder.GetComponent<Animator>().enabled);
 		Assert.True(Effect(weather, WeatherConditionsData.WeatherEffectsNames.HeavyRain).isPlaying);
 		Assert.False(Effect(weather, WeatherConditionsData.WeatherEffectsNames.Snow).isPlaying);
+
+		// No cloud shadows: only thunder flashes, which brighten, change the light.
+		float light = weather.GeneralLight.intensity, lowest = light;
+		for (int i = 0; i < 600; i++)
+		{
+			Engine.Run(0.05f);
+			lowest = Math.Min(lowest, weather.GeneralLight.intensity);
+		}
+		Assert.Equal(light, lowest, 4);
 	}
 
 	[Fact]
