@@ -18,6 +18,20 @@ public class WeatherTests
 		return weather.WeatherEffects[(int)name];
 	}
 
+	/// <summary>Runs the given number of 0.05 s steps; returns the lowest sun light and the highest one since it.</summary>
+	static (float lowest, float recovered) WatchLight(WeatherController weather, int steps)
+	{
+		float lowest = weather.GeneralLight.intensity, recovered = 0;
+		for (int i = 0; i < steps; i++)
+		{
+			Engine.Run(0.05f);
+			float now = weather.GeneralLight.intensity;
+			recovered = now < lowest ? 0 : Math.Max(recovered, now);
+			lowest = Math.Min(lowest, now);
+		}
+		return (lowest, recovered);
+	}
+
 	[Fact]
 	public void ThunderstormAtTheLocationDarkensEverythingAndStartsRainAndThunder()
 	{
@@ -41,13 +55,8 @@ public class WeatherTests
 		Assert.False(Effect(weather, WeatherConditionsData.WeatherEffectsNames.Snow).isPlaying);
 
 		// No cloud shadows: only thunder flashes, which brighten, change the light.
-		float light = weather.GeneralLight.intensity, lowest = light;
-		for (int i = 0; i < 600; i++)
-		{
-			Engine.Run(0.05f);
-			lowest = Math.Min(lowest, weather.GeneralLight.intensity);
-		}
-		Assert.Equal(light, lowest, 4);
+		float light = weather.GeneralLight.intensity;
+		Assert.Equal(light, WatchLight(weather, 600).lowest, 4);
 	}
 
 	[Fact]
@@ -100,14 +109,8 @@ public class WeatherTests
 		Assert.False(weather.Moon.activeSelf);
 		Assert.False(weather.Crickets.isPlaying);
 
-		float light = weather.GeneralLight.intensity, lowest = light, recovered = 0;
-		for (int i = 0; i < 500; i++)
-		{
-			Engine.Run(0.05f);
-			float now = weather.GeneralLight.intensity;
-			recovered = now < lowest ? 0 : Math.Max(recovered, now);
-			lowest = Math.Min(lowest, now);
-		}
+		float light = weather.GeneralLight.intensity;
+		(float lowest, float recovered) = WatchLight(weather, 500);
 		Assert.InRange(lowest, light * 0.84f, light * 0.9f);
 		Assert.InRange(recovered, light * 0.95f, light);
 	}
