@@ -520,6 +520,7 @@ public class GameScene
 			plan.BackgroundDecPos = plan.Sprites.Select(s => new ParalaxPlanDecorated.BackDecorPos(positions)).ToList();
 			plan.DecPrefabFixed = Enumerable.Range(0, plan.Sprites.Length).Select(s => new ParalaxPlanDecorated.BackDecorFixed(s,
 				Enumerable.Range(0, positions.Length).Select(pos => new ParalaxPlanDecorated.BackDecorFixedPos(pos, decorationPrefabs)).ToArray())).ToArray();
+			plan.DecPrefab = decorationPrefabs;
 			plan.DecFixedChance = 0;
 			plan.emptyDecorationChance = 0.2f;
 			plans.Add(plan);

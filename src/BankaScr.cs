@@ -52,6 +52,7 @@ public class BankaScr : MonoBehaviour {
 				AudioController.PlayStream (PlayerController.Instance.BankaSource, PlayerController.Instance.CanHit [clipe], false);
 			}
 			if (!Faded) {
+				Faded = true;
 				gameObject.GetComponent<SpriteRenderer> ().DOFade (0, 0.5f).OnComplete (delegate {
 					Destroy (gameObject);
 				});

@@ -12,7 +12,7 @@ public class CanvasBlocker : MonoBehaviour
 
 	void OnEnable()
 	{
-		// Both enable and disable report true to listeners.
+		// Enable reports the canvas locked, disable unlocked.
 		if (OnCanvasLocked != null)
 			OnCanvasLocked(true);
 	}
@@ -20,7 +20,7 @@ public class CanvasBlocker : MonoBehaviour
 	void OnDisable()
 	{
 		if (OnCanvasLocked != null)
-			OnCanvasLocked(true);
+			OnCanvasLocked(false);
 	}
 
 	/// <summary>

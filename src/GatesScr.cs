@@ -16,6 +16,7 @@ public class GatesScr : MonoBehaviour
 
 	private Vector2 BankaVelocity = Vector2.zero;
 	private float BankaAngularVelocity;
+	private bool BankaPaused = false;
 
 	private float NewScale;
 
@@ -61,6 +62,7 @@ public class GatesScr : MonoBehaviour
 		if (Banka != null) {
 			if (param) {
 				if (!Banka.GetComponent<Rigidbody2D> ().isKinematic) {
+					BankaPaused = true;
 					BankaAngularVelocity = Banka.GetComponent<Rigidbody2D> ().angularVelocity;
 					BankaVelocity = Banka.GetComponent<Rigidbody2D> ().velocity;
 
@@ -68,7 +70,8 @@ public class GatesScr : MonoBehaviour
 					Banka.GetComponent<Rigidbody2D> ().velocity = Vector2.zero;				
 					Banka.GetComponent<Rigidbody2D> ().isKinematic = true;
 				}
-			} else {
+			} else if (BankaPaused) {
+				BankaPaused = false;
 				Banka.GetComponent<Rigidbody2D> ().angularVelocity = BankaAngularVelocity;
 				Banka.GetComponent<Rigidbody2D> ().velocity = BankaVelocity;
 				Banka.GetComponent<Rigidbody2D> ().isKinematic = false;

@@ -51,7 +51,7 @@ public class ParalaxPlan : MonoBehaviour
 
 		for (int i = 0; i < BacksT.Length; i++)
 		{
-			BacksT[i].localPosition = Vector2.right * (i * SpriteShift + i * Overlap);
+			BacksT[i].localPosition = Vector2.right * (i * SpriteShift);
 			BacksSR[i].sprite = Sprites[ActiveSprite];
 
             // Passing each index explicitly decorates every tile at start instead of only
@@ -71,7 +71,7 @@ public class ParalaxPlan : MonoBehaviour
 		// Horizontal scroll happens only for rightward camera movement; the group never moves back
 		// left.
 		if (shift.x > 0)
-			tmpV3.x -= shift.x * secondPlanParalax + Offset.x;
+			tmpV3.x -= shift.x * secondPlanParalax;
 
 		// Vertical offset shrinks as this plan's factor nears max_paralax; with factor 2, max 4
 		// and shift.y 0 the plan sits y_max_shift/2 above camera plus offset.
@@ -110,9 +110,8 @@ public class ParalaxPlan : MonoBehaviour
 		}
 
         var rand = Random.value;
-        // Random.value is in [0,1), so with the default of 30 this is true on every call and the
-        // sprite changes every frame.
-        if (rand < backChangeInteval)
+        // With the default of 30 the sprite changes on one call in 30 on average.
+        if (rand < 1f / backChangeInteval)
             SpriteChange();
     }
 	

@@ -131,9 +131,11 @@ public class ParalaxPlanDecorated : ParalaxPlan
                                 }
                             }
                         }
-                        // decPref stays null unless a fixed prefab was picked, and that null is
-                        // passed on to CreateDecoration.
-                        DecObjects[background].Add(CreateDecoration(decPref, BackgroundDecPos[ActiveSprite].Positions[p], background));
+                        // Without a fixed prefab the slot takes a random one from DecPrefab.
+                        if (decPref == null && DecPrefab.Length > 0)
+                            decPref = DecPrefab[Random.Range(0, DecPrefab.Length)];
+                        if (decPref != null)
+                            DecObjects[background].Add(CreateDecoration(decPref, BackgroundDecPos[ActiveSprite].Positions[p], background));
                     }
                 }
             }

@@ -167,10 +167,10 @@ public class PlayerController : MonoBehaviour
 
     public void RemoveBall()
     {
-        
-        CurrentBall.GetComponent<SpriteRenderer>().DOFade(0, 0.5f).OnComplete(()=> {
+        GameObject FadedBall = CurrentBall;
+        FadedBall.GetComponent<SpriteRenderer>().DOFade(0, 0.5f).OnComplete(()=> {
             print("Destroyed Ball");
-            Destroy(CurrentBall);
+            Destroy(FadedBall);
         });
     }
 

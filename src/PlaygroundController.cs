@@ -53,6 +53,7 @@ public class PlaygroundController : BaseController
     bool adderonScreen;
     bool showingMessage;
     bool pauseInProgress;
+    bool bonusBallInProgress;
 
 
     bool record;
@@ -173,8 +174,8 @@ public class PlaygroundController : BaseController
         CoinsInt++;
         
         // A ball is granted as soon as the coin count reaches Coins4Ball; the coin counter itself
-        // is reduced later by the AnimateBonusBall tween.
-        if(CoinsInt >= Coins4Ball)
+        // is reduced later by the AnimateBonusBall tween, and coins taken meanwhile grant none.
+        if(CoinsInt >= Coins4Ball && !bonusBallInProgress)
         {
             BallsInt++;
         }
@@ -189,7 +190,7 @@ public class PlaygroundController : BaseController
 
         
 
-        if (CoinsInt >= Coins4Ball)
+        if (CoinsInt >= Coins4Ball && !bonusBallInProgress)
         {
 
             AnimateBonusBall();
@@ -279,6 +280,7 @@ public class PlaygroundController : BaseController
         MessageTxt.text = mess;
 
         RectTransform MessageObj = MessageTxt.gameObject.GetComponent<RectTransform>();
+        MessageObj.GetComponent<Outline>().DOFade(1, 0.3f);
 
         MessageObj.localScale = Vector3.one;
         MessageObj.rotation = Quaternion.Euler(Vector3.zero);
@@ -318,7 +320,7 @@ public class PlaygroundController : BaseController
     {
         var time = 2f;
 
-       
+        bonusBallInProgress = true;
 
         AudioController.PlaySound(CoinShower, Vector3.zero);
 
@@ -330,16 +332,19 @@ public class PlaygroundController : BaseController
 
         BallImg.gameObject.GetComponent<RectTransform>().DOScale(Vector3.one, time).SetEase(Ease.InOutBounce);
 
-        // Counts down from the current total, so coins above Coins4Ball carry over; 12 coins with
-        // Coins4Ball 10 ends at 2.
-        DOVirtual.Float(CoinsInt, CoinsInt - Coins4Ball, time, X =>
+        // Counts Coins4Ball down off the current total, so coins above Coins4Ball, and coins taken
+        // meanwhile, carry over; 12 coins with Coins4Ball 10 ends at 2.
+        int coinsLeft = Coins4Ball;
+        DOVirtual.Float(Coins4Ball, 0, time, X =>
         {
-            CoinsInt = (int)X;
+            CoinsInt -= coinsLeft - (int)X;
+            coinsLeft = (int)X;
 
             CoinsTxt.text = CoinsInt.ToString();
 
         }).SetUpdate(UpdateType.Fixed).OnComplete(() =>
         {
+            bonusBallInProgress = false;
             coinsTimer = 0;
             coinBufferHide = false;
             CoinsRain.Stop();
@@ -573,7 +578,9 @@ public class PlaygroundController : BaseController
 
         PausePressed = false;
         pauseInProgress = false;
-
+        showingMessage = false;
+        adderonScreen = false;
+        bonusBallInProgress = false;
 
         tCol = MessageTxt.GetComponent<Text>().color;
         tCol.a = 0;
@@ -599,8 +606,8 @@ public class PlaygroundController : BaseController
 
         BallsRain.Stop();
 
-        // Kills all tweens, so callbacks still pending, such as those clearing showingMessage or
-        // adderonScreen, never run.
+        // Kills all tweens, so callbacks still pending never run; the flags they would clear are
+        // cleared above.
         DOTween.KillAll(false);
 
         // Run after KillAll so this colour tween is not killed with the rest.

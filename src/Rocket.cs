@@ -19,11 +19,10 @@ public class Rocket : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
     {
-        // Both velocity components must be below 1, so a rocket moving left or falling also counts
-        // as stopped.
-        if (GetComponent<Rigidbody2D>().velocity.x < 1)
+        // Both velocity components must be below 1 in size, whichever way the rocket moves.
+        if (Mathf.Abs(GetComponent<Rigidbody2D>().velocity.x) < 1)
         {
-            if (GetComponent<Rigidbody2D>().velocity.y < 1)
+            if (Mathf.Abs(GetComponent<Rigidbody2D>().velocity.y) < 1)
             {
                 Destroy();
             }

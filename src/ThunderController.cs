@@ -33,8 +33,8 @@ public class ThunderController : MonoBehaviour {
 			InitThunder (thunder_num);
 
 			if (Random.value < ThunderChance * 0.5f) {
-				// The second bolt is (n+1)%2, so this assumes exactly two Thunderbolts.
-				thunder_num = (thunder_num + 1) % 2;
+				// The second bolt is the next one after the first, wrapping round.
+				thunder_num = (thunder_num + 1) % Thunderbolts.Length;
 				InitThunder (thunder_num);
 			}
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -77,6 +78,9 @@ public class PlayTests
 		ParalaxPlan[] plans = CameraController.Instance.Paralax.ParalaxPlans;
 		Transform firstTile = plans[1].BacksT[0];
 		Transform[] decorations = firstTile.Cast<Transform>().ToArray();
+		// No slot takes its fixed prefab, so the recycled tile is decorated from the random list.
+		((ParalaxPlanDecorated)plans[1]).DecFixedChance = 1;
+		FieldInfo activeSprite = typeof(ParalaxPlan).GetField("ActiveSprite", BindingFlags.NonPublic | BindingFlags.Instance);
 		float clouds = scene.Weather.Clouds.transform.position.x;
 		string wind = scene.Playground.WindForceTxt.text;
 
@@ -87,7 +91,15 @@ public class PlayTests
 		Assert.Equal("+ 1", scene.Playground.ScoreAdderTxt.text);
 		Assert.True(GameScene.Visible(scene.Playground.ScoreAdderTxt));
 
-		Engine.Run(3);
+		int spriteChanges = 0;
+		for (int frame = 0; frame < 180; frame++)
+		{
+			object sprite = activeSprite.GetValue(plans[1]);
+			Engine.Frame(Engine.FrameTime);
+			if (!sprite.Equals(activeSprite.GetValue(plans[1])))
+				spriteChanges++;
+		}
+		Assert.InRange(spriteChanges, 0, 20);
 		float pan = 2 * GetScreen.right;
 		Assert.NotSame(old, player.CurrentTarget);
 		Assert.InRange(player.CurrentTarget.transform.position.x, 0, GetScreen.right);
@@ -96,6 +108,7 @@ public class PlayTests
 		Assert.Equal(clouds - pan * scene.Weather.Clouds.Paralax, scene.Weather.Clouds.transform.position.x, 1);
 		Assert.True(firstTile.localPosition.x > 0);
 		Assert.All(decorations, d => Assert.True(d == null));
+		Assert.NotEmpty(firstTile.Cast<Transform>());
 		Assert.NotEqual(wind, scene.Playground.WindForceTxt.text);
 		Assert.Equal(player.WindForce > 0, player.BlueFlag.activeSelf);
 		Assert.Equal(player.WindForce < 0, player.RedFlag.activeSelf);
@@ -176,6 +189,22 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void ACoinTakenWhileCoinsTradeForABallIsKeptAndGivesNoSecondBall()
+	{
+		GameScene scene = TestGame.ToPlayground();
+		PlaygroundController playground = scene.Playground;
+		playground.CoinsInt = playground.Coins4Ball - 1;
+		// Two coins where the ball starts, taken at once, then the target's coin in flight.
+		for (int i = 0; i < 2; i++)
+			Object.Instantiate(scene.Player.TargetPrefab.transform.Find("coin").gameObject, scene.Player.BallPosition, Quaternion.identity);
+
+		scene.Touch(TestGame.HitTouch);
+		Engine.Run(5);
+		Assert.Equal(scene.Player.BallsPerLevel + 1, playground.BallsInt);
+		Assert.Equal("2", playground.CoinsTxt.text);
+	}
+
+	[Fact]
 	public void RingsGiveABallATripleScoreAndFire()
 	{
 		GameScene scene = TestGame.ToPlayground();
@@ -206,7 +235,7 @@ public class PlayTests
 		PlayerController player = scene.Player;
 		player.ClearHit = 29;
 		// The flight does not depend on the random state from here on; this seed's 30% roll grants the fire ball.
-		UnityEngine.Random.InitState(2);
+		UnityEngine.Random.InitState(4);
 
 		scene.Touch(TestGame.HitTouch);
 		Engine.Run(4);
@@ -232,6 +261,26 @@ public class PlayTests
 		float height = stick.localScale.y;
 		Engine.Run(1);
 		Assert.NotEqual(height, stick.localScale.y);
+	}
+
+	[Fact]
+	public void PausingATargetHoldsItsCanOnlyOnceItHasArrived()
+	{
+		GameScene scene = TestGame.ToPlayground();
+		PlayerController player = scene.Player;
+		GameObject first = player.CurrentTarget;
+		Rigidbody2D Can() => player.CurrentTarget.transform.Find("Board").Find("Banka").GetComponent<Rigidbody2D>();
+		first.GetComponent<GatesScr>().PauseTarget(true);
+		Assert.True(Can().isKinematic);
+		first.GetComponent<GatesScr>().PauseTarget(false);
+		Assert.False(Can().isKinematic);
+
+		scene.Touch(TestGame.HitTouch);
+		TestGame.RunUntil(() => player.CurrentTarget != first);
+		Engine.Frame(Engine.FrameTime);
+		player.CurrentTarget.GetComponent<GatesScr>().PauseTarget(true);
+		player.CurrentTarget.GetComponent<GatesScr>().PauseTarget(false);
+		Assert.True(Can().isKinematic);
 	}
 
 	[Fact]

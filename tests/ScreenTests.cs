@@ -64,6 +64,8 @@ public class ScreenTests
 	{
 		GameScene scene = TestGame.ToWinScreen();
 		GameObject oldTarget = scene.Player.CurrentTarget;
+		// Its score popup and record message are still showing when the level is released.
+		scene.Playground.ScoreUp(1);
 
 		Assert.True(scene.Click("restart"));
 		Engine.Run(1);
@@ -78,6 +80,12 @@ public class ScreenTests
 		Assert.False(playground.FadeWinScreen.gameObject.activeSelf);
 		Assert.True(scene.Player.Initialized);
 		Assert.Empty(Engine.Errors);
+
+		playground.ScoreUp(1);
+		Engine.Run(0.1f);
+		Assert.True(GameScene.Visible(playground.ScoreAdderTxt));
+		playground.ShowBonusMessage("Goal");
+		Assert.Equal("Goal", playground.FeaverTxt.text);
 	}
 
 	[Fact]
@@ -99,16 +107,22 @@ public class ScreenTests
 	{
 		GameScene scene = TestGame.ToMenu();
 		Assert.False(scene.Click("music"));
+		bool? locked = null;
+		CanvasBlocker.Callback listener = value => locked = value;
+		CanvasBlocker.OnCanvasLocked += listener;
 
 		Assert.True(scene.Click("settings"));
 		Engine.Run(0.3f);
 		Assert.Equal(Vector3.one, scene.Settings.pannel.localScale);
 		Assert.True(scene.Settings.blocker.activeSelf);
+		Assert.True(locked);
 
 		Assert.True(scene.Click("blocker"));
 		Engine.Run(0.3f);
 		Assert.Equal(Vector3.zero, scene.Settings.pannel.localScale);
 		Assert.False(scene.Settings.blocker.activeSelf);
+		Assert.False(locked);
+		CanvasBlocker.OnCanvasLocked -= listener;
 	}
 
 	[Fact]
@@ -200,12 +214,13 @@ public class ScreenTests
 		wall.AddComponent<SpriteRenderer>().sprite = Sprite.Create("wall", 20, 400);
 		wall.AddComponent<PolygonCollider2D>();
 
-		foreach (Vector2 velocity in new[] { new Vector2(10, 0), new Vector2(0.5f, 0.5f) })
+		foreach (Vector2 velocity in new[] { new Vector2(10, 0), new Vector2(0.5f, 0.5f), new Vector2(-10, 0) })
 		{
 			player.KickButton.SetActive(false);
 			player.Boom.Stop();
 			var rocket = new GameObject("Rocket");
 			rocket.tag = "Rocket";
+			rocket.transform.position = new Vector3(velocity.x < 0 ? 6 : 0, 0, 0);
 			var body = rocket.AddComponent<Rigidbody2D>();
 			body.gravityScale = 0;
 			body.velocity = velocity;
@@ -214,7 +229,7 @@ public class ScreenTests
 
 			TestGame.RunUntil(() => player.Boom.isPlaying, 1);
 			Assert.Equal(rocket.transform.position.x, player.Boom.transform.position.x, 1);
-			Assert.Equal(velocity.x > 1, rocket.transform.position.x > 2);
+			Assert.Equal(System.Math.Abs(velocity.x) > 1, System.Math.Abs(rocket.transform.position.x - 3) < 0.5f);
 			Engine.Run(0.6f);
 			Assert.True(player.KickButton.activeSelf);
 			Assert.True(rocket == null);
