@@ -141,9 +141,8 @@ public class LeaderboardController : BaseController
         // Shifts the content down by half its height, offset by 200; a height of 324 gives y = 38.
         user_score_parent.localPosition = new Vector2(0.0f, -total_height * 0.5f + 200);
        
-        // Despite the name this is the y of the first row's centre, half a row below the top edge:
-        // 162 - 27 = 135.
-        float xPos = total_height * 0.5f - item_height * 0.5f;
+        // The y of the first row's centre, half a row below the top edge: 162 - 27 = 135.
+        float yPos = total_height * 0.5f - item_height * 0.5f;
         for (int i = 0; i < HighScore.leaderboard.Count; i++)
         {
             if ( i > 0 )
@@ -155,8 +154,8 @@ public class LeaderboardController : BaseController
                     GameObject item = Instantiate(delimiter_prefab);
                     RectTransform item_rect = item.GetComponent<RectTransform>();
                     item_rect.SetParent(user_score_parent, false);
-                    item_rect.localPosition = new Vector3(0.0f, xPos);
-                    xPos -= item_height;
+                    item_rect.localPosition = new Vector3(0.0f, yPos);
+                    yPos -= item_height;
                     user_score_items.Add(item);
                 }
             }
@@ -167,18 +166,18 @@ public class LeaderboardController : BaseController
             us.Init( HighScore.leaderboard[i] );
             RectTransform objRectTransform = obj.GetComponent<RectTransform>();
             objRectTransform.SetParent(user_score_parent, false);
-            objRectTransform.localPosition = new Vector3(0.0f, xPos);
-            xPos -= item_height;
+            objRectTransform.localPosition = new Vector3(0.0f, yPos);
+            yPos -= item_height;
             user_score_items.Add(obj);
-            Debug.Log("Position y = " + xPos);
+            Debug.Log("Position y = " + yPos);
         }
         // The trailing delimiter is added even when the list is empty, which is why the height
         // counts Count + 1.
         GameObject point = Instantiate(delimiter_prefab);
         RectTransform pointRT = point.GetComponent<RectTransform>();
         pointRT.SetParent(user_score_parent, false);
-        pointRT.localPosition = new Vector3(0.0f,  xPos);
-        xPos -= item_height;
+        pointRT.localPosition = new Vector3(0.0f,  yPos);
+        yPos -= item_height;
         user_score_items.Add(point);
         Debug.Log("dtransform " + pointRT.localPosition);
         Debug.Log("ScoreTable Count " + HighScore.leaderboard.Count);
