@@ -148,8 +148,7 @@ public class BallController : MonoBehaviour {
 
 	bool CheckOutPosition(){
 		Vector3 ballPosition = transform.position;
-		Vector3 TargetPosition = Vector3.zero;
-		TargetPosition = PlayerController.Instance.GetCurrentTargetPos();
+		Vector3 TargetPosition = PlayerController.Instance.GetCurrentTargetPos();
 
 		// Out means past the target and more than 2 units above it, or more than 2 units beyond it
 		// in x.

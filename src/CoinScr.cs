@@ -5,8 +5,8 @@ public class CoinScr : MonoBehaviour {
 
 	public Animator		CoinAnim;
 	
-	new public delegate void CallBack(CoinScr coin);
-	new public static event CallBack CoinTaken;
+	public delegate void CallBack(CoinScr coin);
+	public static event CallBack CoinTaken;
 	
 	bool Colided;
 	float animspeed = 1.0f;

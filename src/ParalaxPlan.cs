@@ -1,5 +1,4 @@
 using UnityEngine;
-using static System.Math;
 
 public class ParalaxPlan : MonoBehaviour
 {
@@ -56,7 +55,7 @@ public class ParalaxPlan : MonoBehaviour
 
             // Passing each index explicitly decorates every tile at start instead of only
             // ActiveBackground.
-            SpawnDecoration(System.Math.Max(0, i));
+            SpawnDecoration(i);
         }
 
         ActiveBackground = 0;

@@ -206,7 +206,7 @@ public class PlaygroundController : BaseController
 
         // Fill fraction of the bonus-ball bar; with Coins4Ball 10 and 7 coins it moves to 0.7.
         // Coins4Ball must not be zero, or the float division gives infinity or NaN.
-        var fillPrecent = (float)CoinsInt/(float)Coins4Ball;
+        var fillPrecent = (float)CoinsInt/Coins4Ball;
 
         BallsFillImg.DOFillAmount(fillPrecent,0.5f);
     }
