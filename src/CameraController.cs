@@ -69,8 +69,6 @@ public class CameraController : MonoBehaviour {
 	{
 		print("GetCamBackToPlayer");
 		EnableZoom = false;
-
-		float xPos = GetScreen.left * 100 + Cam.orthographicSize * Cam.aspect;
 	}
 
 	Vector3 GetPosition()

@@ -17,7 +17,6 @@ public class Camerafollow : MonoBehaviour {
 	/// </summary>
 	void FixedUpdate()
 	{
-		Vector3 last_pos = transform.position;
 		Vector3 next_pos = Vector3.Lerp(transform.position, FollowTargetOBJ.transform.position, FollowSpeed * Time.deltaTime);
 		transform.position = new Vector3(transform.position.x, next_pos.y, transform.position.z);
 	}

@@ -107,12 +107,8 @@ public class GatesScr : MonoBehaviour
 		// 1.2, y scale 0.8 gives a board at local y 3.
 		float StickBoundsY = PlayerController.Instance.TargetPrefab.transform.FindChild ("Stick").gameObject.GetComponent<SpriteRenderer> ().bounds.size.y * NewScale / transform.localScale.y; 
 
-		Vector3 NewBoardPos = new Vector3 (0, StickBoundsY, -0.1f);
-		Board.transform.localPosition = NewBoardPos;
+		Board.transform.localPosition = new Vector3 (0, StickBoundsY, -0.1f);
 
-		// NewBoardPos is changed after the board is placed and is not read again below.
-		NewBoardPos.y += Banka.GetComponent<SpriteRenderer> ().bounds.size.y;
-		NewBoardPos.z = -0.2f;
 		Banka.transform.localPosition = new Vector3 (0, Banka.GetComponent<SpriteRenderer> ().bounds.size.y * 0.75f, -0.2f);
 		// The coin sits above the stick top by 1.25 can heights plus 1.25 coin heights, the same
 		// formula SetUpEasy and MoveTarget use.

@@ -209,8 +209,6 @@ public class PlayerController : MonoBehaviour
         float nonlimitedRight = GetScreen.right;
         float _screenOffset = 3f;
 
-        float _ballPoint = BallPosition.x;
-        float _screenPostion = nonlimitedRight - _ballPoint - 3;
         // The new target is placed between 3 units and one unit short of the right edge, measured
         // back from that edge.
         float _targetPoint = UnityEngine.Random.Range(_screenOffset, nonlimitedRight - 1);
