@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 
 public static class WeatherConditionsData {
 
@@ -37,7 +36,7 @@ public static class WeatherConditionsData {
 		{ "RainShower", new WeatherModificators (0.65f, 0.25f, 0.1f, false, new Vector2 (1.3f, 1.6f), new Color32 (70, 110, 145, 255), WeatherEffectsNames.HeavyRain) },
 		{ "Thunderstorm", new WeatherModificators (0.6f, 0.4f, 0.15f, false, new Vector2 (1.4f, 1.8f), new Color32 (50, 70, 100, 255), WeatherEffectsNames.HeavyRain) },
 		{ "Snow", new WeatherModificators (0.8f, 0.1f, 0f, true, new Vector2 (1.2f, 1.5f), new Color32 (240, 240, 240, 255), WeatherEffectsNames.Snow) },
-		{ "Fog", new WeatherModificators (0.8f, 0.1f, 0f, true, new Vector2 () {}, new Color32 (), WeatherEffectsNames.Fog) },
+		{ "Fog", new WeatherModificators (0.8f, 0.1f, 0f, true, new Vector2 (), new Color32 (), WeatherEffectsNames.Fog) },
 	};
 
 	public struct WeatherParams {
@@ -74,13 +73,12 @@ public static class WeatherConditionsData {
 		public WeatherEffectsNames WeatherEffect;
 
 		/// <summary>
-		/// The Optional attributes let callers skip arguments by name. Any argument left out gets
-		/// the default shown.
+		/// Every argument is optional, so callers can skip arguments by name.
 		/// </summary>
-		public WeatherModificators ([Optional, DefaultParameterValue(1f)] float S_dec, [Optional, DefaultParameterValue(0f)] float SkyChange, [Optional, DefaultParameterValue(0f)] float thunder, [Optional, DefaultParameterValue(false)] bool lights,
-			[Optional] Vector2 cloudsScale,
-			[Optional] Color cloudsCol,
-			[Optional, DefaultParameterValue(WeatherEffectsNames.None)] WeatherEffectsNames W_effect) {
+		public WeatherModificators (float S_dec = 1f, float SkyChange = 0f, float thunder = 0f, bool lights = false,
+			Vector2 cloudsScale = default(Vector2),
+			Color cloudsCol = default(Color),
+			WeatherEffectsNames W_effect = WeatherEffectsNames.None) {
 
 			S_int_decrease = S_dec;
 			SkyColorChangePersent = SkyChange;
